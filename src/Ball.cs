@@ -557,6 +557,8 @@ public class Ball : MonoBehaviour
 					.Loops (2, LoopType.Yoyo));
 			}
 
+			int tmpRunsBefore = LevelTotalRuns;
+
 			// The double-score power-up doubles each hit, e.g. a six adds 12.
 			if (Gameplay.PowerupSelected == 3)
 				LevelTotalRuns += tmpValue * 2;	
@@ -582,7 +584,9 @@ public class Ball : MonoBehaviour
 				if (LevelTotalRuns >= 100)
 				{
 					SA_Singleton<GooglePlayManager>.Instance.UnlockAchievementById ("ACHIEVEMENT_ID_CENTURY");
-					PlayerPrefs.SetInt ("TOTAL_CENTURIES", PlayerPrefs.GetInt ("TOTAL_CENTURIES") + 1);
+					// A century is counted once, on the hit that takes the innings to 100.
+					if (tmpRunsBefore < 100)
+						PlayerPrefs.SetInt ("TOTAL_CENTURIES", PlayerPrefs.GetInt ("TOTAL_CENTURIES") + 1);
 
 					if (PlayerPrefs.GetInt ("TOTAL_CENTURIES") >= 5)
 					{
@@ -911,7 +915,11 @@ public class Ball : MonoBehaviour
 
 	void WatchReviveVideoAd()
 	{
-		
+		SA_Singleton<AndroidAdMobController>.Instance.ShowInterstitialAd ();
+		Stumps.GetComponent<tk2dSprite> ().SetSprite ("Stump");
+		IsGameStarted = true;
+		RevivePopup.SetActive (false);
+		StartCoroutine (GetReady ());
 	}
 
 	/// <summary>
