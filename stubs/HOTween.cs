@@ -98,11 +98,14 @@ namespace Holoville.HOTween
 		{
 		}
 
-		/// <summary>Advances every tween by the engine's scaled frame time.</summary>
+		/// <summary>Advances every tween by the engine's scaled frame time; a tween whose target's
+		/// object was unloaded with its scene ends without completing.</summary>
 		public static void Step(float deltaTime)
 		{
 			foreach (Tween t in tweens.ToArray())
 			{
+				if (t.target is Component && ((Component)t.target).gameObject.destroyed)
+					tweens.Remove(t);
 				if (!tweens.Contains(t) || (t.time += deltaTime) < t.parms.delay)
 					continue;
 				if (t.setters == null)

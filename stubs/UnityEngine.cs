@@ -205,7 +205,7 @@ namespace UnityEngine
 	{
 		static readonly System.Random random = new System.Random();
 		public static int Range(int min, int max) { return random.Next(min, max); }
-		public static float Range(float min, float max) { return min + (float)random.NextDouble() * (max - min); }
+		public static float Range(float min, float max) { return min + random.Next(0, (1 << 24) + 1) / (float)(1 << 24) * (max - min); }
 	}
 
 	public static class Debug

@@ -11,7 +11,7 @@ using Xunit;
 /// Each test launches the game as a new process would, from a fresh prefs file, and plays it
 /// through the host's scenes and commands.
 /// </summary>
-public abstract class GameTest
+public abstract class GameTest : IDisposable
 {
 	readonly StringWriter output = new StringWriter();
 
@@ -28,6 +28,11 @@ public abstract class GameTest
 		SA_Singleton<GooglePlayManager>.Renew();
 		SA_Singleton<AndroidInAppPurchaseManager>.Renew();
 		Console.SetOut(output);
+	}
+
+	public void Dispose()
+	{
+		File.Delete(PlayerPrefs.File);
 	}
 
 	/// <summary>Carries out the commands and returns what they printed.</summary>
