@@ -40,6 +40,7 @@ public class Challenges_Screen : MonoBehaviour {
 		{
 			Panel.transform.localPosition = new Vector3(-12f,0f,0f);
 			LeftArrow.SetActive(true);
+			RightArrow.SetActive(false);
 		}
 		
 		// Subscribed here and removed in OnDisable, so the static swipe event stops calling into
