@@ -96,7 +96,7 @@ public class Challenges_Screen : MonoBehaviour {
 			HOTween.To(Panel.transform, 0.5f, new TweenParms().Prop("localPosition", new Vector3(-4f,0f,0f),true).Ease(EaseType.EaseInQuart).OnComplete( delegate
 			                                                                                                                                               {
 				// Hide the right arrow once the panel reaches the last page.
-				RightArrow.SetActive(Panel.transform.localPosition.x > -9 ? true : false);
+				RightArrow.SetActive(Panel.transform.localPosition.x > -9);
 			} ) );
 		}
 		LeftArrow.SetActive(true);
@@ -108,7 +108,7 @@ public class Challenges_Screen : MonoBehaviour {
 		{
 			HOTween.To(Panel.transform, 0.5f, new TweenParms().Prop("localPosition", new Vector3(4f,0f,0f),true).Ease(EaseType.EaseInQuart).OnComplete( delegate
 			                                                                                                                                               {
-				LeftArrow.SetActive(Panel.transform.localPosition.x < -1 ? true : false);
+				LeftArrow.SetActive(Panel.transform.localPosition.x < -1);
 			} ) );
 		}
 		RightArrow.SetActive(true);

@@ -51,7 +51,7 @@ public class Splash_Screen : MonoBehaviour {
 
         yield return new WaitForSeconds(0.75f);
 
-        for (float i = 0; i < 1; i -= -0.025f)
+        for (float i = 0; i < 1; i += 0.025f)
         {
             Fade.color = new Color(0, 0, 0, i);
             yield return new WaitForSeconds(0.01f);
@@ -68,7 +68,7 @@ public class Splash_Screen : MonoBehaviour {
 
         yield return new WaitForSeconds(0.75f);
 
-        for (float i = 0; i < 1; i -= -0.025f)
+        for (float i = 0; i < 1; i += 0.025f)
         {
             Fade.color = new Color(0, 0, 0, i);
             yield return new WaitForSeconds(0.01f);
@@ -85,7 +85,7 @@ public class Splash_Screen : MonoBehaviour {
 
         yield return new WaitForSeconds(0.75f);
 
-        for (float i = 0; i < 1; i -= -0.025f)
+        for (float i = 0; i < 1; i += 0.025f)
         {
             Fade.color = new Color(0, 0, 0, i);
             yield return new WaitForSeconds(0.01f);
