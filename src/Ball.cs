@@ -46,7 +46,7 @@ public class Ball : MonoBehaviour
 	void Start ()
 	{
 		PlayerFrameNames = new string[15];
-		PlayerName.text = Intro_Screen.SelectedPlayerName.ToString ();
+		PlayerName.text = Intro_Screen.SelectedPlayerName;
 		LevelTotalBalls = 0;
 		LevelTotalFours = 0;
 		LevelTotalRuns = 0;
@@ -564,8 +564,6 @@ public class Ball : MonoBehaviour
 				LevelTotalRuns += tmpValue * 2;	
 			else
 				LevelTotalRuns += tmpValue;
-
-			tmpValue = 0;
 
 			// Achievements are checked after every scoring hit, and only outside challenges. The
 			// ball counts include the delivery just played.

@@ -35,7 +35,7 @@ public class Gameplay : MonoBehaviour {
 		SA_Singleton<AndroidAdMobController>.Instance.LoadInterstitialAd();
 		
 		IsHitting = false;
-		WinScreenPlayerName.text = Intro_Screen.SelectedPlayerName.ToString();
+		WinScreenPlayerName.text = Intro_Screen.SelectedPlayerName;
 		
 		
 		// The sprite collection is chosen by team name, and frame "_1" is the idle pose, so the

@@ -273,7 +273,7 @@ public class Intro_Screen : MonoBehaviour {
 	{
 		// The player name is read back from the displayed text. Gameplay appends frame suffixes to
 		// it, so it has to match the sprite names.
-		SelectedPlayerName = PlayerSelectName[int.Parse(index)].text.ToString();
+		SelectedPlayerName = PlayerSelectName[int.Parse(index)].text;
 		SA_Singleton<AndroidAdMobController>.instance.SetInterstisialsUnitID("YOUR_ADMOB_INTERSTITIAL_UNIT_ID");
 		SA_Singleton<AndroidAdMobController>.Instance.LoadInterstitialAd();
 		// Challenges go through the challenge list first, while endless play loads gameplay
