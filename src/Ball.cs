@@ -496,8 +496,8 @@ public class Ball : MonoBehaviour
 				FoursInARow = 0;
 			}
 
-			// The four branch above has already reset SixInARow to 0 when this is not a six, and
-			// this branch resets FoursInARow when this is not a four. So any other result breaks
+			// The four branch above has already reset FoursInARow to 0 when this is not a four, and
+			// this branch resets SixInARow when this is not a six. So any other result breaks
 			// both streaks.
 			if (tmpValue == 6)
 			{
