@@ -419,7 +419,7 @@ namespace UnityEngine
 				Console.WriteLine("error in " + t.owner.GetType().Name + " coroutine: " + e);
 				return;
 			}
-			if (!more || t.owner.gameObject.destroyed || !t.owner.gameObject.activeSelf)
+			if (!more || !Alive(t.owner))
 				return;
 			WaitForSeconds wait = t.routine.Current as WaitForSeconds;
 			t.at = Now + (wait == null ? 0 : wait.seconds);
